@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Threading.Tasks;
-using SendGrid.Helpers.Mail;
 
 namespace SendGrid.Helpers.Mail
 {
