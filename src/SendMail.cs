@@ -26,13 +26,13 @@ namespace SendGrid
             {
                 personalization.AddTo(new Email(mTo.Address));
             }
-            foreach (System.Net.Mail.MailAddress mTo in loMessage.CC)
+            foreach (System.Net.Mail.MailAddress mCc in loMessage.CC)
             {
-                personalization.AddCc(new Email(mTo.Address));
+                personalization.AddCc(new Email(mCc.Address));
             }
-            foreach (System.Net.Mail.MailAddress mTo in loMessage.Bcc)
+            foreach (System.Net.Mail.MailAddress mBcc in loMessage.Bcc)
             {
-                personalization.AddBcc(new Email(mTo.Address));
+                personalization.AddBcc(new Email(mBcc.Address));
             }
             // All To, Cc and Bcc addresses share this single personalization, so they all receive
             // one and the same message.
