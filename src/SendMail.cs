@@ -55,9 +55,9 @@ namespace SendGrid
                 // Each attachment is read again from the disk path in its
                 // ContentDisposition.FileName and sent as base64; a missing or unreadable file
                 // throws here, before anything is sent.
-                var path = Convert.ToBase64String(System.IO.File.ReadAllBytes(dFile.ContentDisposition.FileName));
+                var content = Convert.ToBase64String(System.IO.File.ReadAllBytes(dFile.ContentDisposition.FileName));
                 dAttachment = new SendGrid.Helpers.Mail.Attachment();
-                dAttachment.Content = path;
+                dAttachment.Content = content;
                 dAttachment.Type = "application/pdf";
                 dAttachment.Filename = dFile.Name.ToString();
                 dAttachment.Disposition = "attachment";
