@@ -74,9 +74,8 @@ namespace SendGrid
 
             dynamic response = await client.client.mail.send.post(requestBody: mail.Get());
             
-            dynamic requestBody = response.Headers;
             // The result is the response headers as text, not the response body.
-            return requestBody.ToString();
+            return response.Headers.ToString();
         }
 
     }
