@@ -1,5 +1,4 @@
 // Stand-in for the SendGrid 8 client members that SendMail.cs calls; each hands on to SendGrid 9.
-using System.Collections.Generic;
 using System.Dynamic;
 using System.Threading.Tasks;
 
